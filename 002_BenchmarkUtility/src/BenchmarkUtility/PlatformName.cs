@@ -1,0 +1,7 @@
+namespace Minotec.BenchmarkUtility
+{
+    public class PlatformName
+    {
+        public const string Platform = "platform";
+    }
+}
