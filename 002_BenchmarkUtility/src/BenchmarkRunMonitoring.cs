@@ -68,7 +68,7 @@ namespace Minotec.BenchmarkUtility
 			}
 
 			// EndMainTest
-			if (args.m_Type == BenchmarkRunEventArgs.Type.EndMainTest)
+			if (args.m_Type == BenchmarkRunEventArgs.Type.EndBenchmark)
 			{
 				if(siPoller != null)
 				{
@@ -85,7 +85,7 @@ namespace Minotec.BenchmarkUtility
 			}
            
 			// BeginMainTest
-			if (args.m_Type == BenchmarkRunEventArgs.Type.BeginMainTest)
+			if (args.m_Type == BenchmarkRunEventArgs.Type.BeginBenchmark)
 			{
 				if(siPoller != null)
 				{

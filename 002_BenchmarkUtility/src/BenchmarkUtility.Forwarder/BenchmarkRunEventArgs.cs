@@ -111,7 +111,15 @@ namespace Minotec.BenchmarkUtility
 
 			WorkloadResult,
 
-			WorkloadLog
+			WorkloadLog,
+
+			BenchmarkRunLog,
+
+			BenchmarkRunVerboseLog,
+
+			WorkloadVerboseLog,
+
+			Unknown
 		}
 
 		public Type m_Type;

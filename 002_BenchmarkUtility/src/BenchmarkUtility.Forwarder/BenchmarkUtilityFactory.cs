@@ -51,7 +51,7 @@ namespace Minotec.BenchmarkUtility
 
 		public static ISystemInfo CreateSystemInfo()
 		{
-			return new SystemInfo3();
+			return new SystemInfo2();
 		}
 
 		public static IFileChecksumCalculator CreateFileChecksumCalculator()

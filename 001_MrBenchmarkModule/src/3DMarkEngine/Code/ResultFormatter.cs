@@ -25,7 +25,7 @@ namespace UiCore.Code
             XElement l_BenchmarkResults = XmlConversion.ToXElement(result);
 
             IResultExporter exporter = BenchmarkUtilityFactory.CreateResultExporter();
-            XElement l_ExportedResults = exporter.Export(l_BenchmarkResults, ResultExporterDetailLevel.DEBUG);
+            XElement l_ExportedResults = exporter.Export(l_BenchmarkResults, ResultExporterDetailLevel.All);
 
             Xml = XmlConversion.ToXmlDocument(l_ExportedResults);
         }
@@ -40,7 +40,7 @@ namespace UiCore.Code
             }
 
             IResultExporter exporter = BenchmarkUtilityFactory.CreateResultExporter();
-            XElement exportedResults = exporter.Export(benchmarkResults, null, ResultExporterDetailLevel.DEBUG);
+            XElement exportedResults = exporter.Export(benchmarkResults, null, ResultExporterDetailLevel.All);
 
             Xml = XmlConversion.ToXmlDocument(exportedResults);
         }
@@ -58,7 +58,7 @@ namespace UiCore.Code
             }
 
             IResultExporter exporter = BenchmarkUtilityFactory.CreateResultExporter();
-            XElement exportedResults = exporter.Export(benchmarkResults, filemap, ResultExporterDetailLevel.DEBUG);
+            XElement exportedResults = exporter.Export(benchmarkResults, filemap, ResultExporterDetailLevel.All);
 
             Xml = XmlConversion.ToXmlDocument(exportedResults);
         }

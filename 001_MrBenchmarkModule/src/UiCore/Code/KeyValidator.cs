@@ -52,9 +52,9 @@ namespace UiCore.Code
         public KeyValidator()
         {
             m_OnlineMessenger = BenchmarkUtilityFactory.CreateOnlineMessenger();
-            m_OnlineMessenger.SetUrl(ServerChoice.PRODUCTION, "http://results.example/messaging/3dm11");
-            m_OnlineMessenger.SetUrl(ServerChoice.NORB, "http://staging.example/messaging/3dm11");
-            m_OnlineMessenger.SetUrl(ServerChoice.LOCAL_HOST, "http://localhost/messaging/3dm11");
+            m_OnlineMessenger.SetUrl(ServerChoice.Official, "http://results.example/messaging/3dm11");
+            m_OnlineMessenger.SetUrl(ServerChoice.Development, "http://staging.example/messaging/3dm11");
+            m_OnlineMessenger.SetUrl(ServerChoice.Localhost, "http://localhost/messaging/3dm11");
         }
 
         public XElement ValidateKey(string rawKey, bool validateOnline,
@@ -82,8 +82,8 @@ namespace UiCore.Code
 
                 if (validateOnline && m_OnlineMessenger != null)
                 {
-                    serverValid = m_OnlineMessenger.RequestValidateKey(key.GetSHA512Base64Hash(),
-                        benchmarkVersion, systemInfoVersion, locale, out keyValid, out uiMessage, out infoUrl);
+                    serverValid = m_OnlineMessenger.RequestVerifyKey(key.GetSHA512Base64Hash(), "",
+                        benchmarkVersion, systemInfoVersion, locale, out keyValid, out int remainingActivations, out uiMessage, out infoUrl);
                     if (!serverValid)
                     {
                         uiMessage = "Online verification failed. Please verify that there is a working internet connection and try again.";

@@ -91,23 +91,23 @@ namespace UiCore.Code
 
         public void Post()
         {
-            Post(ServerChoice.PRODUCTION, null);
+            Post(ServerChoice.Official, null);
         }
 
 
         public void Post(String filename)
         {
-            Post(ServerChoice.PRODUCTION, filename);
+            Post(ServerChoice.Official, filename);
         }
 
         public void PostLocalHost()
         {
-            Post(ServerChoice.LOCAL_HOST, null);
+            Post(ServerChoice.Localhost, null);
         }
 
         public void PostLocalHost(String filename)
         {
-            Post(ServerChoice.LOCAL_HOST, filename);
+            Post(ServerChoice.Localhost, filename);
         }
 
         private void Post(ServerChoice serverChoice, String filename)
@@ -199,9 +199,9 @@ namespace UiCore.Code
             m_ResultPackage.CustomVersion = "0";
             m_ResultPackage.SystemInfoVersion = m_SystemInfoVersion;
 
-            m_ResultPackage.SetUrl(ServerChoice.LOCAL_HOST, "http://127.0.0.1:81/receiver/3dm11");
-            m_ResultPackage.SetUrl(ServerChoice.NORB, "http://staging.example/receiver/3dm11");
-            m_ResultPackage.SetUrl(ServerChoice.PRODUCTION, "http://results.example/receiver/3dm11");
+            m_ResultPackage.SetUrl(ServerChoice.Localhost, "http://127.0.0.1:81/receiver/3dm11");
+            m_ResultPackage.SetUrl(ServerChoice.Development, "http://staging.example/receiver/3dm11");
+            m_ResultPackage.SetUrl(ServerChoice.Official, "http://results.example/receiver/3dm11");
         }
 
         static string ExtractInnerXml(XmlNode node, string xpath)

@@ -54,10 +54,10 @@ namespace Minotec.BenchmarkUtility.Monitoring
 
 		public Event(BenchmarkRunEventArgs bmRunEventArgs)
 		{
-			this.Workload = bmRunEventArgs.m_WorkloadId;
+			this.Workload = WorkloadTypeUtil.GetByName(bmRunEventArgs.m_Workload);
 			this.WorkloadSet = WorkloadSetTypeUtil.GetByName(bmRunEventArgs.m_Set);
-			this.RepeatIndex = bmRunEventArgs.m_PhasePassIndex;
-			this.SetIndex = bmRunEventArgs.m_PhaseSetIndex;
+			this.RepeatIndex = bmRunEventArgs.m_RepeatIndex;
+			this.SetIndex = bmRunEventArgs.m_SetIndex;
 			this.Type = bmRunEventArgs.m_Type;
 		}
 

@@ -277,15 +277,11 @@ namespace Minotec.BenchmarkUtility
                 {
                 #region Idle
                     /* Service is idle: no processing, no errors. */
-                    case WorkloadResponseCode.Idle:
                     case WorkloadResponseCode.InitOK:
                     case WorkloadResponseCode.SingleInitOK:
                     case WorkloadResponseCode.WorkOK:
                     case WorkloadResponseCode.DeinitOK:
-                    case WorkloadResponseCode.CancelOK:
-                    case WorkloadResponseCode.FinishOK:
                     case WorkloadResponseCode.SettingsOK:
-                    case WorkloadResponseCode.WorkExtraOK:
                     case WorkloadResponseCode.WatchdogOK:
                     // Results ready.
                     case WorkloadResponseCode.Ready:
@@ -301,9 +297,7 @@ namespace Minotec.BenchmarkUtility
                     case WorkloadResponseCode.SingleInitError:
                     case WorkloadResponseCode.WorkError:
                     case WorkloadResponseCode.DeinitError:
-                    case WorkloadResponseCode.CancelError:
-                    case WorkloadResponseCode.WorkExtraError:
-                    case WorkloadResponseCode.WatchdogError:
+                    case WorkloadResponseCode.WatchdogFailed:
                     {
                         State = WorkloadState.Idle;
                         break;
@@ -311,7 +305,7 @@ namespace Minotec.BenchmarkUtility
                 #endregion
                 #region WorkExtra
                     /* Service is scheduling work extra. */
-                    case WorkloadResponseCode.SETWorkExtra:
+                    case WorkloadResponseCode.WorkExtra:
                     {
                         State = WorkloadState.WorkExtra;
                         break;
@@ -319,21 +313,21 @@ namespace Minotec.BenchmarkUtility
                 #endregion
                 #region Results
                     /* Start of result stream. */
-                    case WorkloadResponseCode.SETResults:
+                    case WorkloadResponseCode.ResultBegin:
                     {
                         m_Results = "";
                         break;
                     }
 
                     /* Results are being sent. */
-                    case WorkloadResponseCode.SETResults_more:
+                    case WorkloadResponseCode.ResultLine:
                     {
                         // Remember results.
                         m_Results += m_LastResponse;
                         break;
                     }
                     /* End of results stream. */
-                    case WorkloadResponseCode.SETResults_end:
+                    case WorkloadResponseCode.ResultEnd:
                     {
                         ResultEvent.Set();
 
@@ -342,7 +336,7 @@ namespace Minotec.BenchmarkUtility
                 #endregion
                 #region ResultsError
                     /* Service failed to send more results. */
-                    case WorkloadResponseCode.ResultsError:
+                    case WorkloadResponseCode.ResultFail:
                     {
                         State = WorkloadState.Idle;
                         break;

@@ -1,4 +1,5 @@
 using System;
+using Minotec.BenchmarkUtility.Utilities.ErrorHandling;
 
 namespace Minotec.BenchmarkUtility.Monitoring {
 public class UiEventsBuilder {

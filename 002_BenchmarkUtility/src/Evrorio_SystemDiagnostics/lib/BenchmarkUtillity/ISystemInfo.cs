@@ -186,6 +186,13 @@ namespace dalvatro
         void getXMLStyled([Out, MarshalAs(UnmanagedType.BStr)] out string xml, [In, MarshalAs(UnmanagedType.BStr)] string style);
     }
 
+    [TypeIdentifier("f9c82199-b002-41b4-8b00-0f1eca89425f", "dalvatro.MinotecSystemInfo")]
+    [ComImport()]
+	[Guid("F9C82199-B002-41B4-8B00-0F1ECA89425F")]
+    public interface MinotecSystemInfo : IMinotecSystemInfo2
+    {
+    }
+
     [TypeIdentifier("cd1ed9e7-56fb-4c95-996c-cc86df51165b", "dalvatro.IMinotecSystemInfo3")]
     [ComImport()]
 	[Guid("CD1ED9E7-56FB-4C95-996C-CC86DF51165B")]

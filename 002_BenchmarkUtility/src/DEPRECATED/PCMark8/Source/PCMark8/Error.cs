@@ -23,7 +23,8 @@ namespace Minotec.BenchmarkUtility
         steam_initialization_error,
         system_info_initialization_error,
         internet_explorer_10_query_error,
-        clearing_temp_files_failed
+        clearing_temp_files_failed,
+        invalid_arguments
     }
 
     public enum ErrorTopic

@@ -11,10 +11,4 @@ namespace Minotec.BenchmarkUtility
         string UiImage { get; }
         WorkloadSetType RootType { get; }
     }
-
-    public interface WorkloadSetTypeOpenCl : WorkloadSetType
-    {
-        string OpenClDeviceId { get; }
-        string OpenClRequiredVersion { get; }
-    }
 }
