@@ -106,9 +106,16 @@ namespace Minotec.BenchmarkUtility
 				bool batteryMode = settings.GetValue(SettingName.RunMode, BenchmarkRunModeName.Benchmark) == BenchmarkRunModeName.BatteryDrain;
 				if (batteryMode)
 				{
-					m_Battery = settings.GetBoolValue(SettingName.SimulateBattery, false)
-						? (IBatteryStatus)new SimulatedBatteryStatus((int)settings.GetLongValue(SettingName.InitialBatteryCharge, 100), 1)
-						: new BatteryStatus();
+					try
+					{
+						m_Battery = settings.GetBoolValue(SettingName.SimulateBattery, false)
+							? (IBatteryStatus)new SimulatedBatteryStatus((int)settings.GetLongValue(SettingName.InitialBatteryCharge, 100), 1)
+							: new BatteryStatus();
+					}
+					catch (NotImplementedException)
+					{
+						// This platform can not read a battery.
+					}
 				}
 
 				Raise(BenchmarkRunEventArgs.Type.BeginBenchmark, null, null);
@@ -156,7 +163,7 @@ namespace Minotec.BenchmarkUtility
 		// Waits until the battery discharges. Returns false when the run ended.
 		private bool WaitForBattery()
 		{
-			if (!m_Battery.Update())
+			if (m_Battery == null || !m_Battery.Update())
 			{
 				Raise(BenchmarkRunEventArgs.Type.Error, null, "Battery status can not be read");
 				return false;

@@ -281,6 +281,10 @@ namespace Minotec.BenchmarkUtility
                     case WorkloadResponseCode.SingleInitOK:
                     case WorkloadResponseCode.WorkOK:
                     case WorkloadResponseCode.DeinitOK:
+                    case WorkloadResponseCode.SingleInitCancel:
+                    case WorkloadResponseCode.InitCancel:
+                    case WorkloadResponseCode.WorkCancel:
+                    case WorkloadResponseCode.WorkBatteryDepleted:
                     case WorkloadResponseCode.SettingsOK:
                     case WorkloadResponseCode.WatchdogOK:
                     // Results ready.

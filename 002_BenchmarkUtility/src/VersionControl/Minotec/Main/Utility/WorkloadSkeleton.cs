@@ -53,6 +53,11 @@ namespace Minotec.BenchmarkUtility
                     call = true;
                 }
 
+                if (call && _stateChanged != null)
+                {
+                    _stateChanged(this, new WorkloadStateChangedArgs(m_State));
+                }
+
                 if (m_State == WorkloadState.Idle || m_State == WorkloadState.Exit)
                 {
                     IdleEvent.Set();
@@ -69,11 +74,6 @@ namespace Minotec.BenchmarkUtility
                 else
                 {
                     WorkExtraEvent.Reset();
-                }
-                
-                if (call && _stateChanged != null)
-                {
-                    _stateChanged(this, new WorkloadStateChangedArgs(m_State));
                 }
             }
         }
