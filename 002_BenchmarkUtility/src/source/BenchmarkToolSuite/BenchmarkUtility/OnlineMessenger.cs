@@ -334,7 +334,7 @@ namespace Minotec.BenchmarkUtility
 
 				foreach (string key in requestParams.Keys)
 				{
-					uri += key + "=" + System.Uri.EscapeDataString(requestParams[key]) + "&";
+					uri += key + "=" + System.Uri.EscapeDataString(requestParams[key] ?? "") + "&";
 				}
 
 				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
