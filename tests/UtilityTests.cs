@@ -59,7 +59,7 @@ namespace Tests
 			{
 				do
 				{
-					bytes.Add((byte)((value & 0x7f) | (value > 0x7f ? 0x80 : 0)));
+					bytes.Add((byte)((value & 0x7f) | (value > 0x7f ? 0x80u : 0u)));
 					value >>= 7;
 				}
 				while (value != 0);
