@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using Minotec.BenchmarkUtility;
+using Minotec.BenchmarkUtility.Monitoring;
 using Minotec.BenchmarkUtility.Stubs;
 using Xunit;
 
@@ -139,14 +140,21 @@ namespace Tests
 			XElement benchmark = Definition.Benchmark(Definition.Settings(),
 				Definition.Set("Pcm8Writing", null, Definition.Workload("Pcm8Writing", "prime_limit", "1000000000000")));
 
+			MonitoringData data = new MonitoringData();
+			BenchmarkRunMonitoring monitoring = new BenchmarkRunMonitoring(data, new LinuxSystemInfo(), 10);
 			List<BenchmarkRunEventArgs> events = Run(benchmark, (run, args) =>
 			{
+				monitoring.BenchmarkRunEvent(run, args);
 				if (args.m_Type == BenchmarkRunEventArgs.Type.BeginWorkloadWork)
 				{
 					Assert.True(run.Running);
 					new Thread(() => { Thread.Sleep(500); run.Cancel(); }).Start();
 				}
 			});
+			int samples = data.SampleCount;
+			Thread.Sleep(200);
+			Assert.Equal(samples, data.SampleCount);
+			monitoring.Clear();
 
 			Assert.Equal(BenchmarkRunEventArgs.Type.Cancel, events.Last().m_Type);
 			Assert.Contains("EndWorkloadWork", Types(events));

@@ -63,6 +63,7 @@ namespace Tests
 			info.AddUserSetting("resolution", "1280x720");
 			info.AddUserSetting("resolution", "1920x1080");
 			info.AddFile(Path.Combine("/results", "run1", "frames.csv"), "/results", "Frames");
+			info.AddFile("frames/frame_0042.png", "/results/output");
 			return info.GetBenchmarkXml();
 		}
 
@@ -112,9 +113,8 @@ namespace Tests
 			Assert.Equal("1", (string)info.GetInfoXml("options").Element("option"));
 			Assert.Equal("1920x1080", info.GetUserSetting("resolution"));
 			Assert.Single(document.Descendants("user_setting"));
-			XElement file = document.Element("application_info").Element("file");
-			Assert.Equal("run1/frames.csv", (string)file.Element("name"));
-			Assert.Equal("Frames", (string)file.Element("display_name"));
+			Assert.Equal(new[] { "run1/frames.csv", "frames/frame_0042.png" }, document.Element("application_info").Elements("file").Select(file => (string)file.Element("name")));
+			Assert.Equal("Frames", (string)document.Element("application_info").Element("file").Element("display_name"));
 		}
 
 		[Fact]
@@ -234,6 +234,10 @@ namespace Tests
 			Assert.NotEmpty(noScores.Descendants("systeminfo"));
 			Assert.NotEmpty(noScores.Descendants("repeat_index"));
 			Assert.NotEmpty(noScores.Descendants("results"));
+
+			XElement systemInfoOnly = exporter.Export(document, ResultExporterDetailLevel.Scores | ResultExporterDetailLevel.SystemInfo);
+			Assert.Equal(new[] { "systeminfo" }, systemInfoOnly.Element("application_info").Elements().Select(element => element.Name.LocalName));
+			Assert.Empty(systemInfoOnly.Descendants("settings"));
 		}
 
 		[Fact]

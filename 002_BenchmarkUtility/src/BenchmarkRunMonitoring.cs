@@ -68,7 +68,7 @@ namespace Minotec.BenchmarkUtility
 			}
 
 			// EndMainTest
-			if (args.m_Type == BenchmarkRunEventArgs.Type.EndBenchmark)
+			if (args.m_Type == BenchmarkRunEventArgs.Type.EndBenchmark || args.m_Type == BenchmarkRunEventArgs.Type.Cancel || args.m_Type == BenchmarkRunEventArgs.Type.Error)
 			{
 				if(siPoller != null)
 				{

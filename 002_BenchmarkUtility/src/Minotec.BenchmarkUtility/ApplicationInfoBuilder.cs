@@ -96,7 +96,7 @@ namespace Minotec.BenchmarkUtility
 		public void AddFile(string fileName, string basePath, string displayName)
 		{
 			string fullBase = Path.GetFullPath(basePath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-			string fullName = Path.GetFullPath(fileName);
+			string fullName = Path.GetFullPath(Path.Combine(basePath, fileName));
 			string relativeName = fullName.StartsWith(fullBase) ? fullName.Substring(fullBase.Length) : fullName;
 
 			XElement file = new XElement("file", new XElement("name", relativeName.Replace(Path.DirectorySeparatorChar, '/')));

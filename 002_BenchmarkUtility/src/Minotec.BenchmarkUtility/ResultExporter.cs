@@ -47,7 +47,13 @@ namespace Minotec.BenchmarkUtility
 			Remove(copy, details, ResultExporterDetailLevel.Log, "log");
 			Remove(copy, details, ResultExporterDetailLevel.SystemInfo, "systeminfo");
 			Remove(copy, details, ResultExporterDetailLevel.RepeatIndices, "repeat_index");
-			Remove(copy, details, ResultExporterDetailLevel.BenchmarkInfo, "application_info", "settings");
+			Remove(copy, details, ResultExporterDetailLevel.BenchmarkInfo, "settings");
+			if (!Has(details, ResultExporterDetailLevel.BenchmarkInfo))
+			{
+				// The systeminfo lives inside application_info: it is all that stays there
+				copy.Descendants("application_info").Elements().Where(element => element.Name.LocalName != "systeminfo").Remove();
+				copy.Descendants("application_info").Where(element => !element.HasElements).Remove();
+			}
 			return copy;
 		}
 

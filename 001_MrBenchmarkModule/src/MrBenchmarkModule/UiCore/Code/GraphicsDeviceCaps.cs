@@ -122,7 +122,7 @@ namespace UiCore.Code
 			this.DxgiDedicatedSystemMemory = Convert.ToUInt32(adapter.SelectSingleNode("DedicatedSystemMemory").InnerXml);
 			this.DxgiSharedSystemMemory = Convert.ToUInt32(adapter.SelectSingleNode("SharedSystemMemory").InnerXml);
 			String[] dxgiAdapterLuid = adapter.SelectSingleNode("AdapterLuid").InnerXml.Split(',');
-			this.DxgiAdapterLuid = Convert.ToUInt32(dxgiAdapterLuid[0]) | Convert.ToUInt32(dxgiAdapterLuid[1]);
+			this.DxgiAdapterLuid = ((long)Convert.ToUInt32(dxgiAdapterLuid[0]) << 32) | Convert.ToUInt32(dxgiAdapterLuid[1]);
 			this.DxFeatureLevel = SupportedDxFeatureLevel( adapter );
 			m_resolutions = SupportedDxResolutions( adapter );
 			HashSet<Resolution> resolutions = new HashSet<Resolution>(m_resolutions, new ResolutionEqualityComparer() );

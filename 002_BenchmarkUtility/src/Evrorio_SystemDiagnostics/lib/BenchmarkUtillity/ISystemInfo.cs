@@ -186,9 +186,9 @@ namespace dalvatro
         void getXMLStyled([Out, MarshalAs(UnmanagedType.BStr)] out string xml, [In, MarshalAs(UnmanagedType.BStr)] string style);
     }
 
-    [TypeIdentifier("f9c82199-b002-41b4-8b00-0f1eca89425f", "dalvatro.MinotecSystemInfo")]
+    [TypeIdentifier("93382a45-8441-4a42-be09-95c7d0550b94", "dalvatro.MinotecSystemInfo")]
     [ComImport()]
-	[Guid("F9C82199-B002-41B4-8B00-0F1ECA89425F")]
+	[Guid("93382A45-8441-4A42-BE09-95C7D0550B94")]
     public interface MinotecSystemInfo : IMinotecSystemInfo2
     {
     }
