@@ -99,6 +99,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void WorkloadsThatWriteMuchToStandardErrorRun()
+		{
+			XElement benchmark = Definition.Benchmark(Definition.Settings(),
+				Definition.Set("Pcm8Writing", null, Definition.Workload("Pcm8Writing", "prime_limit", "10", "ipc_timeout", "10000",
+					"workload_wrapper_binary", "/bin/sh", "workload_wrapper_arguments", "-c \"yes error | head -c 200000 >&2; exec mono '%PCMARK_WORKLOAD_BIN%'\"")));
+
+			List<BenchmarkRunEventArgs> events = Run(benchmark);
+
+			Assert.Equal(BenchmarkRunEventArgs.Type.EndBenchmark, events.Last().m_Type);
+			Assert.Equal(1, events.Count(args => args.m_Type == BenchmarkRunEventArgs.Type.WorkloadResult));
+		}
+
+		[Fact]
 		public void AllowFailGoesOnWithTheDefaultFailResult()
 		{
 			XElement benchmark = Definition.Benchmark(Definition.Settings("repeat_count", "2"),

@@ -72,6 +72,9 @@ namespace Tests
 
 			Assert.Throws<ArgumentException>(() => WorkloadSetTypeUtil.GetByName("Pcm8OpenCLVideoChat_gpu"));
 			Assert.Throws<ArgumentException>(() => WorkloadSetTypeUtil.GetByName("NoSet_1_2"));
+
+			Assert.Same(off, WorkloadSetTypeUtil.GetByUiName("OpenCL test - Video Chat encoding"));
+			Assert.Same(WorkloadSetTypeOpenClOff.Pcm85OpenCLVideoGroupChatDeviceOff, WorkloadSetTypeUtil.GetByUiName("OpenCL test - Video Group Chat v2"));
 		}
 
 		[Fact]

@@ -145,6 +145,11 @@ namespace Tests
 
 			Assert.InRange(timer.Elapsed(), 90, 1000);
 			Assert.InRange(timer.GetDeviation(), 9000, 11000);
+
+			timer.Start();
+			Thread.SpinWait(1000);
+			timer.Stop();
+			Assert.False(double.IsInfinity(timer.GetDeviation()));
 		}
 
 		[Fact]
@@ -270,6 +275,7 @@ namespace Tests
 			Assert.True(simulated.Readable);
 			Assert.False(simulated.Discharging);
 			Assert.Equal(80, simulated.EstimatedIntChargeRemaining);
+			Assert.Equal(80, simulated.EstimatedRealChargeRemaining, 3);
 			simulated.SetChargeSpentPerMinute(1);
 			Assert.True(simulated.Discharging);
 			Assert.InRange(simulated.EstimatedMinutesRemaining, 79, 80);

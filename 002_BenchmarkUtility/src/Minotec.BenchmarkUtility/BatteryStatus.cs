@@ -134,7 +134,7 @@ namespace Minotec.BenchmarkUtility
         {
             float minutesElapsed = (float)DateTime.Now.Subtract(m_ChargeSetTime).TotalMinutes;
             float chargeRemaining = Math.Max(0, Math.Min(m_InitialCharge - minutesElapsed * m_ChargeSpentPerMinute, 1.0F));
-            EstimatedRealChargeRemaining = chargeRemaining;
+            EstimatedRealChargeRemaining = 100 * chargeRemaining;
             EstimatedIntChargeRemaining  = (int)(100 * chargeRemaining);
             EstimatedMinutesRemaining    = (int)(chargeRemaining / m_ChargeSpentPerMinute);
             Discharging = m_ChargeSpentPerMinute > 0.0F;
@@ -182,7 +182,7 @@ namespace Minotec.BenchmarkUtility
         public void SetChargeSpentPerMinute(float to)
         {
             Update(); // Syncs up information
-            m_InitialCharge = EstimatedRealChargeRemaining;
+            m_InitialCharge = EstimatedRealChargeRemaining / 100;
             m_ChargeSetTime = DateTime.Now;
             m_ChargeSpentPerMinute = to;
             Update(); // Everything is set to the same, assuming a constant drain of the new value

@@ -14,8 +14,8 @@ namespace Minotec.BenchmarkUtility
         public static readonly WorkloadSetTypeOpenClOff Pcm8OpenCLVideoChatDeviceOff = new WorkloadSetTypeOpenClOff("Pcm8OpenCLVideoChat", "OpenCL test - Video Chat encoding", "1.1",  "N.jpg", 60, 120);
         public static readonly WorkloadSetTypeOpenClOff Pcm8OpenCLVideoGroupChatDeviceOff = new WorkloadSetTypeOpenClOff("Pcm8OpenCLVideoGroupChat", "OpenCL test - Video Group Chat", "1.1", "P.jpg", 60, 120);
         public static readonly WorkloadSetTypeOpenClOff Pcm8OpenCLVideoEditing2DeviceOff = new WorkloadSetTypeOpenClOff("Pcm8OpenCLVideoEditing2", "OpenCL test - Video Editing 2", "1.2",  "K.jpg", 60, 120);
-		public static readonly WorkloadSetTypeOpenClOff Pcm85OpenCLVideoChatDeviceOff = new WorkloadSetTypeOpenClOff("Pcm85OpenCLVideoChat", "OpenCL test - Video Chat encoding", "1.1",  "N.jpg", 60, 120);
-		public static readonly WorkloadSetTypeOpenClOff Pcm85OpenCLVideoGroupChatDeviceOff = new WorkloadSetTypeOpenClOff("Pcm85OpenCLVideoGroupChat", "OpenCL test - Video Group Chat", "1.1", "P.jpg", 60, 120);
+		public static readonly WorkloadSetTypeOpenClOff Pcm85OpenCLVideoChatDeviceOff = new WorkloadSetTypeOpenClOff("Pcm85OpenCLVideoChat", "OpenCL test - Video Chat encoding v2", "1.1",  "N.jpg", 60, 120);
+		public static readonly WorkloadSetTypeOpenClOff Pcm85OpenCLVideoGroupChatDeviceOff = new WorkloadSetTypeOpenClOff("Pcm85OpenCLVideoGroupChat", "OpenCL test - Video Group Chat v2", "1.1", "P.jpg", 60, 120);
 		public static readonly WorkloadSetTypeOpenClOff Pcm85OpenCLVideoEditing4k1DeviceOff = new WorkloadSetTypeOpenClOff("Pcm85OpenCLVideoEditing4k1", "OpenCL test - Video Editing 4k 1", "1.2", "P.jpg", 60, 120);
 		public static readonly WorkloadSetTypeOpenClOff Pcm85OpenCLVideoEditing4k2DeviceOff = new WorkloadSetTypeOpenClOff("Pcm85OpenCLVideoEditing4k2", "OpenCL test - Video Editing 4k  2", "1.2", "K.jpg", 60, 120);
 

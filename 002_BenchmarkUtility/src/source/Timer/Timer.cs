@@ -59,7 +59,7 @@ namespace Minotec.BenchmarkUtility
         /// <returns>How accurate the stopwatch has been after the last start and stop.</returns>
         public double GetDeviation()
         {
-            return (m_StopTicks - m_StartTicks) / Elapsed();
+            return (m_StopTicks - m_StartTicks) / m_Stopwatch.Elapsed.TotalMilliseconds;
         }
     }
 }

@@ -593,6 +593,7 @@ namespace Minotec.BenchmarkUtility
 
                 /* Read responses asynchronously. */
                 m_Process.BeginOutputReadLine();
+                m_Process.BeginErrorReadLine();
 
                 /* Wait for ready. */
                 if (WorkloadResponseCode.Ready == ReadResponse())
