@@ -30,7 +30,7 @@ namespace Minotec.BenchmarkUtility
 
         private SettingsParser m_SettingsParser = new SettingsParser();
 
-        private WorkloadStateChangedHandler cs = null;
+        private WorkloadStateChangedHandler m_StateChanged = null;
         private WorkloadResponseCode m_LastResponseCode;
         private volatile string m_LastResponse;
 
@@ -117,9 +117,9 @@ namespace Minotec.BenchmarkUtility
                 }
 
                 // Report on state changes.
-                if (changed && cs != null)
+                if (changed && m_StateChanged != null)
                 {
-                    cs(this, new WorkloadStateChangedArgs(m_State));
+                    m_StateChanged(this, new WorkloadStateChangedArgs(m_State));
                 }
             }
         }
@@ -131,25 +131,25 @@ namespace Minotec.BenchmarkUtility
         {
             add
             {
-                WorkloadStateChangedHandler tmp = cs;
+                WorkloadStateChangedHandler tmp = m_StateChanged;
                 WorkloadStateChangedHandler a;
                 do
                 {
                     a = tmp;
                     WorkloadStateChangedHandler b = a + value;
-                    tmp = System.Threading.Interlocked.CompareExchange(ref cs, b, a);
+                    tmp = System.Threading.Interlocked.CompareExchange(ref m_StateChanged, b, a);
                 }
                 while (tmp != a);
             }
             remove
             {
-                WorkloadStateChangedHandler tmp = cs;
+                WorkloadStateChangedHandler tmp = m_StateChanged;
                 WorkloadStateChangedHandler a;
                 do
                 {
                     a = tmp;
                     WorkloadStateChangedHandler b = a - value;
-                    tmp = System.Threading.Interlocked.CompareExchange(ref cs, b, a);
+                    tmp = System.Threading.Interlocked.CompareExchange(ref m_StateChanged, b, a);
                 }
                 while (tmp != a);
             }
@@ -209,7 +209,7 @@ namespace Minotec.BenchmarkUtility
             set
             {
                 m_SettingsParser.SetXml(value);
-                m_ResponseTimeout = (int)m_SettingsParser.GetLongValue("ipc_timeout", m_ResponseTimeout);
+                m_ResponseTimeout = (int)m_SettingsParser.GetLongValue(SettingName.IpcTimeout, m_ResponseTimeout);
                 m_Results = "";
             }
         }
@@ -538,11 +538,11 @@ namespace Minotec.BenchmarkUtility
             bool status = true;
 
             /* We spawn the process in silent mode. */
-            int ERROR_MODE = SetErrorMode(SEM_FAILCRITICALERRORS | SEM_NOGPFAULTERRORBOX);
+            int previousErrorMode = SetErrorMode(SEM_FAILCRITICALERRORS | SEM_NOGPFAULTERRORBOX);
 
             /* Write settings to environment so that the application can read it quickly. */
-            string binAppPath = m_SettingsParser.GetBinFilePath("binary");
-            string wrapperExePath = m_SettingsParser.GetValue("workload_wrapper_binary");
+            string binAppPath = m_SettingsParser.GetBinFilePath(SettingName.Binary);
+            string wrapperExePath = m_SettingsParser.GetValue(SettingName.WorkloadWrapperBinary);
             System.Environment.SetEnvironmentVariable("PCMARK_WORKLOAD_BIN", binAppPath);
             System.Environment.SetEnvironmentVariable("PCMARK_WRAPPER_BIN", wrapperExePath);
 
@@ -553,7 +553,7 @@ namespace Minotec.BenchmarkUtility
             if (wrapperExePath != "")
             {
                 spawnAppPath = wrapperExePath;
-                spawnAppArgs = m_SettingsParser.GetValue("workload_wrapper_arguments");
+                spawnAppArgs = m_SettingsParser.GetValue(SettingName.WorkloadWrapperArguments);
                 spawnAppArgs = Environment.ExpandEnvironmentVariables(spawnAppArgs);
             }
             else
@@ -585,7 +585,7 @@ namespace Minotec.BenchmarkUtility
                 m_ProcessSpawned = true;
 
                 // This is here so the debugger can attach.
-                int delay = (int)m_SettingsParser.GetLongValue("debug_sleep", 0);
+                int delay = (int)m_SettingsParser.GetLongValue(SettingName.DebugSleep, 0);
                 if (delay != 0)
                 {
                     System.Threading.Thread.Sleep(delay);
@@ -622,7 +622,7 @@ namespace Minotec.BenchmarkUtility
                 status = false;
             }
 
-            SetErrorMode(ERROR_MODE);
+            SetErrorMode(previousErrorMode);
 
             return status;
         }
