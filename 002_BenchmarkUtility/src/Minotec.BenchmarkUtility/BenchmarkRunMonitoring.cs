@@ -11,7 +11,6 @@ namespace Minotec.BenchmarkUtility
 		private readonly ISystemInfo systemInfo;	
 		private readonly SamplingInfo samplingInfo;
 		private readonly MonitoringDataManager dataManager;
-		private readonly ISystemInfo SystemInfo;
 
 		private SystemInfoMonitoringPoller siPoller;
 		private volatile bool cleared;
@@ -23,10 +22,10 @@ namespace Minotec.BenchmarkUtility
 			BenchmarkRunEventArgs.Type.WorkloadVerboseLog
 		};
 
-		public BenchmarkRunMonitoring(MonitoringData data, ISystemInfo SystemInfo, int intervalMs)
+		public BenchmarkRunMonitoring(MonitoringData data, ISystemInfo systemInfo, int intervalMs)
 		{
 			this.dataManager = new MonitoringDataManager(data);
-			this.systemInfo = SystemInfo;
+			this.systemInfo = systemInfo;
 			this.samplingInfo = new SamplingInfo(SamplingInfoTypeEnum.SLEEP, intervalMs);
 		}
 

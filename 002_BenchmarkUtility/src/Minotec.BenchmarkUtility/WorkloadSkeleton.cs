@@ -147,7 +147,7 @@ namespace Minotec.BenchmarkUtility
 
         #region Asynchronous work methods
 
-        private void AsyncSingleInit(object foo)
+        private void AsyncSingleInit(object stateInfo)
         {
             if (State == WorkloadState.SingleInit)
             {
@@ -182,7 +182,7 @@ namespace Minotec.BenchmarkUtility
             State = WorkloadState.Idle;
         }
 
-        private void AsyncInit(object foo)
+        private void AsyncInit(object stateInfo)
         {
             if (State == WorkloadState.Init)
             {
@@ -217,7 +217,7 @@ namespace Minotec.BenchmarkUtility
             State = WorkloadState.Idle;
         }
 
-        private void AsyncWork(object foo)
+        private void AsyncWork(object stateInfo)
         {
 
             if (State == WorkloadState.Work)
@@ -256,7 +256,7 @@ namespace Minotec.BenchmarkUtility
             State = WorkloadState.Idle;
         }
 
-        private void AsyncDeinit(object foo)
+        private void AsyncDeinit(object stateInfo)
         {
             if (State == WorkloadState.Deinit)
             {
@@ -331,7 +331,7 @@ namespace Minotec.BenchmarkUtility
             m_WorkloadContent.Cleanup();
         }
 
-        public void OnEnterWorkExtra(Object foo, EventArgs args)
+        public void OnEnterWorkExtra(Object sender, EventArgs args)
         {
             State = WorkloadState.WorkExtra;
         }

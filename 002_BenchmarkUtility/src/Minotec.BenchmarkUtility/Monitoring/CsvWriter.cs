@@ -31,12 +31,12 @@ public class CsvWriter {
         KeySanityCheck();
         string separator = CsvConstants.SEPARATOR;
         string linefeed = CsvConstants.LINEFEED;
-        string received = string.Join(separator,
+        string header = string.Join(separator,
                                    Data.Series.Values
                                    .Select(it => AddQuotes(it.Key.Name))
                                    .ToArray())
            + linefeed;
-        Write(received);
+        Write(header);
         var valueCollection = Data.Series.Values;
         int count = valueCollection.Any() ? valueCollection.Max(series => series.Samples.Count) : 0;
 
