@@ -21,15 +21,13 @@ namespace Minotec.BenchmarkUtility
 		public static Base29EncodedData valueOf(byte[] data)
 		{
       var encoded = encode(data);
-			var ret = new Base29EncodedData(data, encoded);
-			return ret;
+			return new Base29EncodedData(data, encoded);
 		}
 			
 		public static Base29EncodedData valueOfEncoded(string encoded, int expectedBytes)
 		{
 			var data = decode(encoded, expectedBytes);
-			var ret = new Base29EncodedData(data, encoded);
-			return ret;
+			return new Base29EncodedData(data, encoded);
 		}
 
 		private static string encode(byte[] data)

@@ -109,9 +109,7 @@ namespace Minotec.BenchmarkUtility
                         settings.AppendLine(more.Substring("settings_more".Length));
                     }
 
-                    string end = more;
-
-                    if (end.StartsWith("settings_end"))
+                    if (more.StartsWith("settings_end"))
                     {
                         SendResponse(WorkloadResponseCode.SettingsOK, "Settings OK");
                         m_Workload.Settings = settings.ToString();

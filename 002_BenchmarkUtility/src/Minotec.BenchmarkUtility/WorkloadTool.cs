@@ -57,8 +57,7 @@ namespace Minotec.BenchmarkUtility
             {
                 if (s.StartsWith("--emulate="))
                 {
-                    string arg = s.Substring("--emulate=".Length);
-                    return arg;
+                    return s.Substring("--emulate=".Length);
                 }
             }
             return null;

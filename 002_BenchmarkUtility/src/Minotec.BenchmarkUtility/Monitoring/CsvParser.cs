@@ -55,8 +55,7 @@ public class CsvParser {
 
     private string ReadLine() {
         ++lineNumber;
-        string line = Reader.ReadLine();
-        return line;
+        return Reader.ReadLine();
     }
 
     /// <summary>
@@ -71,7 +70,7 @@ public class CsvParser {
     /// If the piece begins with quotation mark but doesn't end with
     /// quotation mark, then an exception is thrown.
     /// </summary>
-    public static string[] SplitLine(string line, int lineNumer) {
+    public static string[] SplitLine(string line, int lineNumber) {
         // cleanup
         line = line.TrimEnd(CsvConstants.LINEFEED_CHARS);
         // invariant: line does not contain linefeeds
@@ -85,7 +84,7 @@ public class CsvParser {
 
         // Remove quotes
         string[] values = pieces
-            .Select(piece => RemoveQuotes(piece, lineNumer))
+            .Select(piece => RemoveQuotes(piece, lineNumber))
             .ToArray();
         return values;
     }

@@ -30,8 +30,7 @@ namespace Minotec.BenchmarkUtility.Monitoring
 			get
 			{
 				// Maximum value should be more or less same for all series
-				int maxSeriesLength = Series.Values.Max(series => series.Samples.Count);
-				return maxSeriesLength;
+				return Series.Values.Max(series => series.Samples.Count);
 			}
 		}
 	}

@@ -32,7 +32,6 @@ namespace Minotec.BenchmarkUtility.Monitoring
 
 				if (CpuSeriesKey.VariableTypes.Contains(varType))
 				{
-					string cpuName = string.Join("/", names.Skip(2).ToArray());
 					return new CpuSeriesKey(samplingInfo, dsType, varType);
 				}
 

@@ -17,7 +17,7 @@ namespace UiCore.Code
         }
         public string NameId()
         {
-            return Id.Preset.ToString();
+            return Id.Preset;
         }
         public string TextValue()
         {
