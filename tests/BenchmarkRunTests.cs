@@ -99,6 +99,39 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AWorkloadThatDoesNotSaluteIsKilled()
+		{
+			string pidFile = Path.GetTempFileName();
+			XElement benchmark = Definition.Benchmark(Definition.Settings(),
+				Definition.Set("Pcm8Writing", null, Definition.Workload("Pcm8Writing", "ipc_timeout", "500",
+					"workload_wrapper_binary", "/bin/sh", "workload_wrapper_arguments", "-c \"echo $$ > '" + pidFile + "'; exec sleep 60\"")));
+
+			List<BenchmarkRunEventArgs> events = Run(benchmark);
+
+			Assert.Equal(BenchmarkRunEventArgs.Type.Error, events.Last().m_Type);
+			string process = "/proc/" + File.ReadAllText(pidFile).Trim();
+			Assert.True(SpinWait.SpinUntil(() => !Directory.Exists(process), 5000));
+		}
+
+		[Fact]
+		public void TheBrokerServerEndsWhenItsInputEndsDuringSettings()
+		{
+			Process process = new Process();
+			process.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe");
+			process.StartInfo.UseShellExecute = false;
+			process.StartInfo.RedirectStandardOutput = true;
+			process.StartInfo.RedirectStandardInput = true;
+			process.Start();
+			process.StandardInput.WriteLine("settings_begin");
+			process.StandardInput.Close();
+			string output = process.StandardOutput.ReadToEnd();
+			Assert.True(process.WaitForExit(30000));
+
+			Assert.Equal(new[] { "1 Ready", "901 Settings failed" }, output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+			Assert.Equal(0, process.ExitCode);
+		}
+
+		[Fact]
 		public void WorkloadsThatWriteMuchToStandardErrorRun()
 		{
 			XElement benchmark = Definition.Benchmark(Definition.Settings(),

@@ -150,6 +150,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SamplesKeepTheirSlotsAndQuotedSeparatorsThroughCsv()
+		{
+			MonitoringData data = new MonitoringData();
+			data.AddSample(2, RunTimeSeriesKey.Instance, "2.000");
+			data.AddSample(0, RunTimeSeriesKey.Instance, "0.000");
+			data.AddSample(1, EventSeriesKey.Instance, "a;b");
+			Assert.Equal(new[] { "0.000", null, "2.000" }, data.Series[RunTimeSeriesKey.Instance].Samples);
+
+			MemoryStream csv = new MemoryStream();
+			new CsvWriter(csv, data).Write();
+			MonitoringData readBack = new CsvParser(new MemoryStream(csv.ToArray())).Read().Data;
+			Assert.Equal("a;b", readBack.Series[EventSeriesKey.Instance].GetValue(1));
+		}
+
+		[Fact]
 		public void DataThatCanNotBeBuiltIsHandedToTheErrorHandler()
 		{
 			MonitoringData data = new MonitoringData();

@@ -141,6 +141,8 @@ namespace Tests
 			Assert.ThrowsAny<InvalidDataException>(() => package.Load(file));
 			Assert.ThrowsAny<InvalidDataException>(() => package.Post(file));
 			Assert.False(package.IsPosting);
+			// Mono refuses to write a file that is still open.
+			File.WriteAllText(file, "");
 		}
 
 		[Fact]
@@ -186,6 +188,50 @@ namespace Tests
 			finally
 			{
 				standIn.Stop();
+			}
+		}
+
+		[Fact]
+		public void AnswersThatAreNotXmlFailTheRequestAndFreeTheConnection()
+		{
+			string prefix = FreePrefix();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add(prefix);
+			listener.Start();
+			int answers = 0;
+			new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerResponse response = listener.GetContext().Response;
+						byte[] body = Encoding.UTF8.GetBytes(answers++ < 2 ? "<html><p>Service unavailable</html>" : "<response><url>done</url></response>");
+						response.OutputStream.Write(body, 0, body.Length);
+						response.Close();
+					}
+				}
+				catch (Exception)
+				{
+					// The listener was closed.
+				}
+			}).Start();
+			try
+			{
+				IOnlineMessenger messenger = BenchmarkUtilityFactory.CreateOnlineMessenger();
+				messenger.SetUrl(ServerChoice.Localhost, prefix + "messaging/3dm11");
+				messenger.Server = ServerChoice.Localhost;
+
+				// Two connections to a server at most: a third request waits for one the answers left open.
+				string url;
+				Assert.False(messenger.RequestSetComplete("run-1", "GraphicsTests", out url));
+				Assert.False(messenger.RequestSetComplete("run-1", "GraphicsTests", out url));
+				Assert.True(messenger.RequestSetComplete("run-1", "GraphicsTests", out url));
+				Assert.Equal("done", url);
+			}
+			finally
+			{
+				listener.Close();
 			}
 		}
 

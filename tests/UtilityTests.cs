@@ -43,6 +43,7 @@ namespace Tests
 
 			builder.Clear();
 			Assert.Null(builder.GetResults());
+			Assert.Empty(XElement.Parse(builder.GetXMLString()).Elements());
 			builder.SetResults(new XElement("workload_result", new XElement("primary_result", "1")));
 			Assert.Equal("1", (string)builder.GetResults().Element("primary_result"));
 		}
@@ -112,13 +113,25 @@ namespace Tests
 		public void ArchivesThatAreNotOursOrPointOutsideAreRefused()
 		{
 			IArchiveReader reader = BenchmarkUtilityFactory.CreateArchiveReader();
-			reader.AddArchiveFile(WriteArchive(Entry("..", "outside")));
+			string outsideArchive = WriteArchive(Entry("..", "outside"));
+			reader.AddArchiveFile(outsideArchive);
 			Exception outside = Assert.Throws<Exception>(() => reader.ExtractAll(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))));
 			Assert.Contains("lies outside the destination folder", outside.Message);
 
 			string notAnArchive = Path.GetTempFileName();
 			File.WriteAllText(notAnArchive, "PK..");
 			Assert.Equal("Invalid archive header", Assert.Throws<Exception>(() => reader.AddArchiveFile(notAnArchive)).Message);
+			// Mono refuses to write a file that is still open, so each write shows the file was closed.
+			File.WriteAllText(notAnArchive, "");
+
+			string truncated = WriteArchive(Entry("c.txt", "complete"));
+			byte[] whole = File.ReadAllBytes(truncated);
+			File.WriteAllBytes(truncated, whole.Take(whole.Length - 3).ToArray());
+			reader.AddArchiveFile(truncated);
+			File.WriteAllText(outsideArchive, "");
+			string folder = Path.Combine(Path.GetTempPath(), "archive_" + Guid.NewGuid().ToString("N"));
+			Assert.Throws<Exception>(() => reader.Extract("c.txt", folder));
+			File.WriteAllText(Path.Combine(folder, "c.txt"), "");
 		}
 
 		[Fact]
@@ -274,6 +287,7 @@ namespace Tests
 			SimulatedBatteryStatus simulated = new SimulatedBatteryStatus(80, 0);
 			Assert.True(simulated.Readable);
 			Assert.False(simulated.Discharging);
+			Assert.Equal(-1, new SimulatedBatteryStatus(0, 0).EstimatedMinutesRemaining);
 			Assert.Equal(80, simulated.EstimatedIntChargeRemaining);
 			Assert.Equal(80, simulated.EstimatedRealChargeRemaining, 3);
 			simulated.SetChargeSpentPerMinute(1);
@@ -297,6 +311,7 @@ namespace Tests
 			Assert.Equal(5, SeriesKeyUtil.parseByName("Other/Thing:I5").SamplingInfo.IntervalMs);
 			Assert.Equal(new CpuSeriesKey(new SamplingInfo(SamplingInfoTypeEnum.SLEEP, 3), DataSourceType.RootCollector, VariableType.CpuPowerConsumption),
 				SeriesKeyUtil.parseByName("RootCollector/AllProcessorsPowerConsumption:S3"));
+			Assert.Same(UnitType.Celsius, SeriesKeyUtil.parseByName("RootCollector/ProcessorCoreTemperature/0/0:S20").SeriesUnit);
 			Assert.Throws<ArgumentException>(() => SeriesKeyUtil.parseByName("RootCollector"));
 			Assert.Throws<ArgumentException>(() => SeriesKeyUtil.parseByName("Other:a:b"));
 			Assert.Throws<InvalidOperationException>(() => new SamplingInfo("X1"));

@@ -17,33 +17,46 @@ namespace Minotec.BenchmarkUtility
         public ArchiveCore(string archiveName)
         {
             m_File = File.OpenRead(archiveName);
-            uint sig = ReadUint();
+            try
+            {
+                uint sig = ReadUint();
 
-            if (sig != m_HEADER)
-                throw new Exception("Invalid archive header");
+                if (sig != m_HEADER)
+                    throw new Exception("Invalid archive header");
 
-            uint ver = ReadUint();
-            if (ver != m_VERSION)
-                throw new Exception("Invalid archive version");
+                uint ver = ReadUint();
+                if (ver != m_VERSION)
+                    throw new Exception("Invalid archive version");
 
-            m_FileCount = ReadPackedUint();
+                m_FileCount = ReadPackedUint();
 
-            m_FileInfos = new List<FileInfo>();
-            Int64 pos = 0;        
-            for (int i = 0; i < m_FileCount; i++)
-            {                
-                FileInfo finfo = new FileInfo();
-                finfo.m_Filename = ReadString();
-                finfo.m_Filename = finfo.m_Filename.Replace('/', '\\');
-                finfo.m_Size = ReadUint();                
-                finfo.m_Position = pos;
-                pos += finfo.m_Size;                
-                m_FileInfos.Add(finfo);
+                m_FileInfos = new List<FileInfo>();
+                Int64 pos = 0;        
+                for (int i = 0; i < m_FileCount; i++)
+                {                
+                    FileInfo finfo = new FileInfo();
+                    finfo.m_Filename = ReadString();
+                    finfo.m_Filename = finfo.m_Filename.Replace('/', '\\');
+                    finfo.m_Size = ReadUint();                
+                    finfo.m_Position = pos;
+                    pos += finfo.m_Size;                
+                    m_FileInfos.Add(finfo);
+                }
+
+                Int64 headerEnd = m_File.Position;
+                foreach (FileInfo finfo in m_FileInfos)
+                    finfo.m_Position += headerEnd;
             }
+            catch (Exception)
+            {
+                m_File.Close();
+                throw;
+            }
+        }
 
-            Int64 headerEnd = m_File.Position;
-            foreach (FileInfo finfo in m_FileInfos)
-                finfo.m_Position += headerEnd;
+        public void Close()
+        {
+            m_File.Close();
         }
 
         public IEnumerable<FileInfo> EnumFileInfos()
@@ -58,21 +71,20 @@ namespace Minotec.BenchmarkUtility
             if (!IsInsideFolder(extractedPath, destinationPath))
                 throw new Exception("Archive entry " + fileInfo.m_Filename + " lies outside the destination folder");
             Directory.CreateDirectory(Path.GetDirectoryName(extractedPath));
-            FileStream outFile = File.Create(extractedPath);
-
-            m_File.Position = fileInfo.m_Position;
-            Int64 bytesRemaining = fileInfo.m_Size;
-
-            byte[] data = new byte[m_DATA_BUFFER_SIZE];
-            while (bytesRemaining > 0)
+            using (FileStream outFile = File.Create(extractedPath))
             {
-                int bytesToCopy = bytesRemaining > m_DATA_BUFFER_SIZE ? m_DATA_BUFFER_SIZE : (int)bytesRemaining;
-                ReadBytes(data, bytesToCopy);
-                outFile.Write(data, 0, bytesToCopy);                
-                bytesRemaining -= bytesToCopy;
-            }
+                m_File.Position = fileInfo.m_Position;
+                Int64 bytesRemaining = fileInfo.m_Size;
 
-            outFile.Close();
+                byte[] data = new byte[m_DATA_BUFFER_SIZE];
+                while (bytesRemaining > 0)
+                {
+                    int bytesToCopy = bytesRemaining > m_DATA_BUFFER_SIZE ? m_DATA_BUFFER_SIZE : (int)bytesRemaining;
+                    ReadBytes(data, bytesToCopy);
+                    outFile.Write(data, 0, bytesToCopy);                
+                    bytesRemaining -= bytesToCopy;
+                }
+            }
 
             return extractedPath;
         }
@@ -183,7 +195,10 @@ namespace Minotec.BenchmarkUtility
 
         public void AddArchiveFile(string archiveName)
         {
+            ArchiveCore previous = m_Core;
             m_Core = new ArchiveCore(archiveName);
+            if (previous != null)
+                previous.Close();
         }
 
         public byte[] ReadFileBytes(string fileName)

@@ -163,22 +163,22 @@ public class BatteryInfo : IBatteryInfo {
         ConnectionOptions options = new ConnectionOptions();
         ManagementScope ms = new ManagementScope(@"\\localhost", options);
         ObjectQuery objectQuery = new ObjectQuery("SELECT * FROM Win32_Battery");
-        ManagementObjectSearcher searcher = new ManagementObjectSearcher(ms, objectQuery);
-        ManagementObjectCollection objects = searcher.Get();
-
-        if (objects.Count != 1) {
-            /*
-             The query should return zero answers if there is no battery, and may return
-             more than one answer if there are multiple batteries.  Multi-battery computers
-             have not been encountered so far, so we assume here that if we see one it is
-             the result of some sort of benchmark runtime error, and we don't want to
-             record any battery status.
-             */
-            return null;
-        }
-        foreach (ManagementObject battery in objects) {
-            // Just return the first object (there is only one).
-            return battery;
+        using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(ms, objectQuery))
+        using (ManagementObjectCollection objects = searcher.Get()) {
+            if (objects.Count != 1) {
+                /*
+                 The query should return zero answers if there is no battery, and may return
+                 more than one answer if there are multiple batteries.  Multi-battery computers
+                 have not been encountered so far, so we assume here that if we see one it is
+                 the result of some sort of benchmark runtime error, and we don't want to
+                 record any battery status.
+                 */
+                return null;
+            }
+            foreach (ManagementObject battery in objects) {
+                // Just return the first object (there is only one).
+                return battery;
+            }
         }
         return null;
     }
@@ -267,7 +267,7 @@ public class BatteryInfo : IBatteryInfo {
         case 8:
             return "Lithium Polymer";
         default:
-            return "Unrecognized Battery Type (" + code.ToString() + ")";
+            return "Unrecognized Battery Type (" + AttributeToString(code) + ")";
         }
     }
 
@@ -308,7 +308,7 @@ public class BatteryInfo : IBatteryInfo {
         case 17:
             return "Power Save - Warning";
         default:
-            return "Unrecognized Status Code (" + code.ToString() + ")";
+            return "Unrecognized Status Code (" + AttributeToString(code) + ")";
         }
     }
 
@@ -337,7 +337,7 @@ public class BatteryInfo : IBatteryInfo {
         case 11:
             return "Partially Charged";
         default:
-            return "Unrecognized Battery Status Code (" + code.ToString() + ")";
+            return "Unrecognized Battery Status Code (" + AttributeToString(code) + ")";
         }
     }
 

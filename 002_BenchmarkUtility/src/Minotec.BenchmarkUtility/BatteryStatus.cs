@@ -136,7 +136,7 @@ namespace Minotec.BenchmarkUtility
             float chargeRemaining = Math.Max(0, Math.Min(m_InitialCharge - minutesElapsed * m_ChargeSpentPerMinute, 1.0F));
             EstimatedRealChargeRemaining = 100 * chargeRemaining;
             EstimatedIntChargeRemaining  = (int)(100 * chargeRemaining);
-            EstimatedMinutesRemaining    = (int)(chargeRemaining / m_ChargeSpentPerMinute);
+            EstimatedMinutesRemaining    = m_ChargeSpentPerMinute > 0.0F ? (int)(chargeRemaining / m_ChargeSpentPerMinute) : -1;
             Discharging = m_ChargeSpentPerMinute > 0.0F;
             return true; // Always readable
         }

@@ -341,16 +341,17 @@ namespace Minotec.BenchmarkUtility
 				request.Timeout = 100000;
 				request.Method = "GET";
 
-				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+				using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+				{
+					Stream s = response.GetResponseStream();
 
-				Stream s = response.GetResponseStream();
+					XmlReader xr = XmlReader.Create(s);
+					XElement responseXml = XElement.Load(xr);
 
-				XmlReader xr = XmlReader.Create(s);
-				XElement responseXml = XElement.Load(xr);
-
-				xr.Close();
-				response.Close();
-				return responseXml;
+					xr.Close();
+					response.Close();
+					return responseXml;
+				}
 			}
 			catch (System.Exception)
 			{

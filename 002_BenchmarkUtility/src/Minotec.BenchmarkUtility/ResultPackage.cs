@@ -84,7 +84,8 @@ namespace Minotec.BenchmarkUtility
 
 		public void Load(string filename)
 		{
-			using (ZipArchive archive = new ZipArchive(File.OpenRead(filename), ZipArchiveMode.Read))
+			using (FileStream file = File.OpenRead(filename))
+			using (ZipArchive archive = new ZipArchive(file, ZipArchiveMode.Read))
 			{
 				XElement package = XElement.Load(archive.GetEntry(m_PackageEntry).Open());
 				Result = Encoding.UTF8.GetString(ReadEntry(archive.GetEntry(m_ResultEntry)));

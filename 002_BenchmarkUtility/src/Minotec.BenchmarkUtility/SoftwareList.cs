@@ -47,19 +47,22 @@ internal class SoftwareList {
             ConnectionOptions options = new ConnectionOptions();
             ManagementScope ms = new ManagementScope(@"\\localhost", options);
             ObjectQuery objectQuery = new ObjectQuery("select * from Win32_Product");
-            ManagementObjectSearcher searcher =
-                new ManagementObjectSearcher(ms, objectQuery);
-            ManagementObjectCollection objectCollection =
-                searcher.Get();
-            Regex r = new Regex(nameRegex);
-            foreach (ManagementObject obj in objectCollection) {
-                try {
-                    string name = (obj["Name"] as string);
-                    if (r.IsMatch(name)) {
-                        list.Add(new Software(name, 
-                            (obj["Version"]) as string));
+            using (ManagementObjectSearcher searcher =
+                new ManagementObjectSearcher(ms, objectQuery))
+            using (ManagementObjectCollection objectCollection =
+                searcher.Get()) {
+                Regex r = new Regex(nameRegex);
+                foreach (ManagementObject obj in objectCollection) {
+                    using (obj) {
+                        try {
+                            string name = (obj["Name"] as string);
+                            if (r.IsMatch(name)) {
+                                list.Add(new Software(name, 
+                                    (obj["Version"]) as string));
+                            }
+                        } catch (Exception) {}
                     }
-                } catch (Exception) {}
+                }
             }
         } catch (Exception) {}
         return list;

@@ -89,6 +89,10 @@ namespace Minotec.BenchmarkUtility
 		{
 			if(m_Thread != null || m_Dispatcher != null)
 			{
+				if(!m_Initialized)
+				{
+					throw new SystemInfoException("SystemInfo initialization failed.");
+				}
 				return;
 			}
 
@@ -192,8 +196,15 @@ namespace Minotec.BenchmarkUtility
             {
                 Trace.Assert(m_MinotecSystemInfo != null, "SystemInfo is null");
 
-                m_MinotecSystemInfo.collect("");
-                m_Collected = true;
+                try
+                {
+                    m_MinotecSystemInfo.collect("");
+                    m_Collected = true;
+                }
+                catch (Exception)
+                {
+                    m_Collected = false;
+                }
                 m_Collecting = false;
             }
         }
@@ -693,7 +704,7 @@ namespace Minotec.BenchmarkUtility
 
 			lock (m_FMSI)
 			{
-				Trace.Assert(m_MinotecSystemInfo != null, "SystemInfo is null");
+				Trace.Assert(m_MinotecSystemInfoVersion != null, "SystemInfoVersion is null");
 
 				m_MinotecSystemInfoVersion.getXMLVersion(out result);
 			}
@@ -724,7 +735,7 @@ namespace Minotec.BenchmarkUtility
 
 			lock (m_FMSI)
 			{
-				Trace.Assert(m_MinotecSystemInfo != null, "MinotecSystemInfo is null");
+				Trace.Assert(m_MinotecSystemInfoVersion != null, "SystemInfoVersion is null");
 
 				m_MinotecSystemInfoVersion.getBinVersion(out result);
 			}

@@ -66,7 +66,7 @@ namespace Minotec.BenchmarkUtility
             {
                 ThreadPool.QueueUserWorkItem(SendCommand, new EnterStateParameters(WorkloadState.Exit, "exit"));
 
-                if (!WaitForIdle(1000))
+                if (!m_Process.WaitForExit(1000))
                 {
                     lock (m_Process)
                     {

@@ -101,7 +101,7 @@ namespace Minotec.BenchmarkUtility
                     {
                         more = ReceiveCommand();
 
-                        if (!more.StartsWith("settings_more"))
+                        if (more == null || !more.StartsWith("settings_more"))
                         {
                             break;
                         }
@@ -109,7 +109,7 @@ namespace Minotec.BenchmarkUtility
                         settings.AppendLine(more.Substring("settings_more".Length));
                     }
 
-                    if (more.StartsWith("settings_end"))
+                    if (more != null && more.StartsWith("settings_end"))
                     {
                         SendResponse(WorkloadResponseCode.SettingsOK, "Settings OK");
                         m_Workload.Settings = settings.ToString();

@@ -32,7 +32,7 @@ namespace Minotec.BenchmarkUtility
 
         public string GetXMLString()
         {
-            return m_Results.ToString();
+            return m_Results == null ? new XElement("workload_result").ToString() : m_Results.ToString();
         }
 
         public bool VerboseLog

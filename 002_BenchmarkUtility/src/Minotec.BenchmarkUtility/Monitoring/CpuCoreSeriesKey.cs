@@ -37,6 +37,8 @@ namespace Minotec.BenchmarkUtility.Monitoring
 			{
 				if (varType == VariableType.ProcessorCoreClockFrequency)
 					return UnitType.Mhz;
+				else if (varType == VariableType.ProcessorCoreTemperature)
+					return UnitType.Celsius;
 				else
 					return UnitType.Unknown;
 			}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO; // Stream, StreamReader, TextReader
 using System.Linq; // Select
+using System.Text.RegularExpressions; // Regex
 
 namespace Minotec.BenchmarkUtility.Monitoring {
 public class CsvParser {
@@ -59,7 +60,7 @@ public class CsvParser {
     }
 
     /// <summary>
-    /// Split line at semicolons.
+    /// Split line at semicolons that are not inside quotes.
     /// 
     /// If the pieces begin and end with quotation mark, then it 
     /// removes those enclosing marks.
@@ -80,7 +81,8 @@ public class CsvParser {
         if (line.Length == 0) {
             return new string[0];
         }
-        string[] pieces = line.Split(CsvConstants.SEPARATOR_CHAR);
+        // A separator is inside quotes when an odd number of quotes follows it.
+        string[] pieces = Regex.Split(line, CsvConstants.SEPARATOR + "(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
 
         // Remove quotes
         string[] values = pieces

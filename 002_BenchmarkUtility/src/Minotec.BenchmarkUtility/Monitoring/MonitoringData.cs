@@ -18,11 +18,11 @@ namespace Minotec.BenchmarkUtility.Monitoring
 				throw new ArgumentException("Sample already stored " + seriesKey.Name + " " + sampleIndex);
 			}
 			List<string> dataPoints = Series[seriesKey].Samples;
-			for (int i = dataPoints.Count; i < sampleIndex; i++)
+			for (int i = dataPoints.Count; i <= sampleIndex; i++)
 			{
 				dataPoints.Add(null);
 			}
-			dataPoints.Add(sample);
+			dataPoints[sampleIndex] = sample;
 		}
 
 		public int SampleCount
